@@ -48,11 +48,12 @@ int mxsp_get_interface(void *fd, int port_no)
 int mxsp_set_interface(void *fd, int port_no, int port_interface)
 {
     const char *name = getenv("MXSP_STATE");
-    int n = load(), i = 0;
+    int n, i = 0;
     FILE *file;
 
     if (port_interface < 0 || port_interface >= SIF_MODE_UNKNOWN || !name)
         return -1;
+    n = load();
     while (i < n && ports[i] != port_no)
         i++;
     if (i == MAX_PORTS || !(file = fopen(name, "w")))
