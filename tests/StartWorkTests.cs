@@ -91,12 +91,24 @@ namespace evlaLor.Tests
         }
 
         [Fact]
-        public void StartWithoutSettingsKeySetsNothing()
+        public void StartWithoutSettingsKeySetsNothingAndPrintsEachBoardsError()
         {
-            new Service1().StartService(new string[0]);
+            TextWriter standardError = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
+            try
+            {
+                new Service1().StartService(new string[0]);
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
 
             const int unknown = (int)_SERIALIF_MODE_.SIF_MODE_UNKNOWN;
             Assert.Equal(new[] { unknown, unknown, unknown, unknown }, ModesOfPorts3To6());
+            Assert.Equal(2, errors.ToString().Split(
+                new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Length);
         }
 
         [Fact]

@@ -43,7 +43,8 @@ namespace evlaLor
 
         /// <summary>
         /// A missing "COM&lt;n&gt;" registry value throws inside the loop's try, so the remaining
-        /// ports of that device are skipped; the second device is still handled.
+        /// ports of that device are skipped and the error is printed; the second device is still
+        /// handled.
         /// </summary>
         protected override void OnStart(string[] args)
         {
@@ -54,7 +55,7 @@ namespace evlaLor
 
             RegistryKey reg = Registry.LocalMachine;
             // If this key is absent, reg is null and every GetValue call throws, which the catch
-            // blocks absorb.
+            // blocks print.
             reg = reg.OpenSubKey(@"Software\Selmeria", true);
 
             // Slots must be reset to -1 before the lookup, since the loop treats -1 as "no port in
@@ -84,17 +85,20 @@ namespace evlaLor
 
                         System.Console.WriteLine(String.Format("COM{0}:{1}", this.PortNum[i], regValue));
 
+                        // The registry value must be a whole number string, e.g. "1"; anything
+                        // else makes ToInt32 throw, before the handle is opened, and is printed below.
+                        int mode = System.Convert.ToInt32(regValue);
+
                         // A separate handle is opened and closed per port, so one failure leaves
                         // no handle open for the next.
                         IntPtr hSP = mxsps.mxsps.mxsp_open();
-                        // The registry value must be a whole number string, e.g. "1"; anything
-                        // else makes ToInt32 throw and is swallowed below.
-                        mxsps.mxsps.mxsp_set_interface(hSP, this.PortNum[i], System.Convert.ToInt32(regValue));
+                        mxsps.mxsps.mxsp_set_interface(hSP, this.PortNum[i], mode);
                         mxsps.mxsps.mxsp_close(hSP);
                     }
             }
             catch (Exception exc)
             {
+                System.Console.Error.WriteLine(exc.Message);
             }
 
             for (int x = 0; x < this.MAX_SERIAL_PORT_NUMBER; x++)
@@ -122,13 +126,15 @@ namespace evlaLor
 
                         System.Console.WriteLine(String.Format("COM{0}:{1}", this.PortNum2[i], regValue));
 
+                        int mode = System.Convert.ToInt32(regValue);
                         IntPtr hSP = mxsps.mxsps.mxsp_open();
-                        mxsps.mxsps.mxsp_set_interface(hSP, this.PortNum2[i], System.Convert.ToInt32(regValue));
+                        mxsps.mxsps.mxsp_set_interface(hSP, this.PortNum2[i], mode);
                         mxsps.mxsps.mxsp_close(hSP);
                     }
             }
             catch (Exception exc)
             {
+                System.Console.Error.WriteLine(exc.Message);
             }
 
             // Closed only after both devices are done, since both loops read from this key.
