@@ -12,7 +12,7 @@ namespace devcon_dlls
         /// Ansi marshals both strings as 8-bit; SetLastError keeps the native error for
         /// Marshal.GetLastWin32Error after the call.
         /// </summary>
-        [DllImport("devcon_dll.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
+        [DllImport("devcon_dll.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GetPortsName(
             string VendorName,
         string Path,
