@@ -66,7 +66,7 @@ namespace evlaLor
                 this.PortNum[x] = -1;
             }
 
-            IntPtr Num1 = new IntPtr(0);
+            IntPtr Num1 = IntPtr.Zero;
             devcon_dlls.devcon_dlls.GetPortsName(VidPid, InstanceID,
                 this.PortNum, this.index, ref Num1);
 
@@ -107,7 +107,7 @@ namespace evlaLor
                 this.PortNum2[x] = -1;
             }
 
-            IntPtr Num2 = new IntPtr(0);
+            IntPtr Num2 = IntPtr.Zero;
             // Same lookup as for the first device, differing only in instance ID; results go to
             // separate arrays so both sets stay intact.
             devcon_dlls.devcon_dlls.GetPortsName(VidPid, InstanceID2,
