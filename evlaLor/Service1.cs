@@ -53,10 +53,9 @@ namespace evlaLor
             string InstanceID2   = "5&DABB595&0&6000E4";
 
 
-            RegistryKey reg = Registry.LocalMachine;
             // If this key is absent, reg is null and every GetValue call throws, which the catch
             // blocks print.
-            reg = reg.OpenSubKey(@"Software\Selmeria", true);
+            RegistryKey reg = Registry.LocalMachine.OpenSubKey(@"Software\Selmeria", true);
 
             // Slots must be reset to -1 before the lookup, since the loop treats -1 as "no port in
             // this slot".
